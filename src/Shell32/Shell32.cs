@@ -14,6 +14,7 @@ namespace Shell32;
 /// interface exactly, or calls bind to the wrong members.
 /// </summary>
 [ComImport]
+[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 [DefaultMember("Title")]
 [Guid("BBCBDE60-C3FF-11CE-8350-444553540000")]
 [TypeIdentifier]
@@ -38,6 +39,7 @@ public interface Folder
 }
 
 [ComImport]
+[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 [Guid("FAC32C80-CBE4-11CE-8350-444553540000")]
 [DefaultMember("Name")]
 [TypeIdentifier]
@@ -102,6 +104,7 @@ public interface FolderItem
 /// Enumerable through the Shell's enum variant, so foreach works over the items.
 /// </summary>
 [ComImport]
+[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 [Guid("744129E0-CBE5-11CE-8350-444553540000")]
 [TypeIdentifier]
 public interface FolderItems : IEnumerable
@@ -122,4 +125,23 @@ public interface FolderItems : IEnumerable
 	[DispId(-4)]
 	[return: MarshalAs(UnmanagedType.CustomMarshaler, MarshalType = "System.Runtime.InteropServices.CustomMarshalers.EnumeratorToEnumVariantMarshaler, CustomMarshalers, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a")]
 	new IEnumerator GetEnumerator();
+}
+
+/// <summary>
+/// The shell's link object (IShellLinkDual), returned by FolderItem.GetLink.
+/// </summary>
+[ComImport]
+[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+[Guid("88A05C00-F000-11CE-8350-444553540000")]
+[TypeIdentifier]
+public interface ShellLinkObject
+{
+	[DispId(1610743808)]
+	string Path
+	{
+		[MethodImpl(MethodImplOptions.InternalCall)]
+		[DispId(1610743808)]
+		[return: MarshalAs(UnmanagedType.BStr)]
+		get;
+	}
 }

@@ -1,4 +1,3 @@
-using RalriNia.Controller.App;
 using RalriNia.Controller.Services;
 using RalriNia.Controller.Utilities;
 using RalriNia.Model;

@@ -69,7 +69,7 @@ namespace RalriNia.View.Pages
                 window.ShowDialog();
             _mainWindow.MainOverlay.Visibility = Visibility.Collapsed;
 
-            if (pageResultDetails.PageIsLoaded || window.Answer == WindowQuestionAnswerOption.Yes)
+            if (pageResultDetails.PageIsLoaded || window.Answer == EnumAnswerToQuestion.Yes)
             {
                 NavigationService?.Navigate(new PageClearing(garbageGroups, IsSmartScan));
             }
@@ -82,7 +82,7 @@ namespace RalriNia.View.Pages
             _mainWindow.MainOverlay.Visibility = Visibility.Visible;
             window.ShowDialog();
             _mainWindow.MainOverlay.Visibility = Visibility.Collapsed;
-            if (window.Answer == WindowQuestionAnswerOption.Yes)
+            if (window.Answer == EnumAnswerToQuestion.Yes)
             {
                 GarbageUtility garbageUtility = new();
                 // Discards the scan results before returning to the start page.

@@ -13,7 +13,6 @@ using RalriNia.Model.ComponentModel;
 using RalriNia.Model.Enums;
 using RalriNia.Model.Garbage;
 using static RalriNia.Controller.Services.LoggerService;
-using static RalriNia.Model.GlobalVariables;
 
 namespace RalriNia.Controller.Cleaners.Browsers
 {

@@ -1,4 +1,3 @@
-using Glob;
 using RalriNia.Controller.Services;
 using RalriNia.Controller.Utilities;
 using RalriNia.Model;

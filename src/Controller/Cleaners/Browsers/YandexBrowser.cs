@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using RalriNia.Model.Garbage;
 using System.IO;
 using System.Linq;
-using RalriNia.Controller.Add_ons;
 using System.Windows;
 using RalriNia.Controller.Services;
 using RalriNia.Controller.Utilities.Prefetch;

@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using RalriNia.Model;
 using RalriNia.Model.ComponentModel;
 using RalriNia.Model.Garbage;
-using RalriNia.Extensions;
 using RalriNia.Controller.Utilities;
 using RalriNia.Model.Annotation;
 using RalriNia.Controller.Cleaners.Explorer;

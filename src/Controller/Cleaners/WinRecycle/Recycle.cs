@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using System.Windows.Controls;
 
 using RalriNia.Model;
-using RalriNia.Extensions;
 using RalriNia.Controller.Utilities;
 using RalriNia.Model.ComponentModel;
 using RalriNia.Model.Garbage;

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace RalriNia
+{
+    public partial class App : Application
+    {
+    }
+}

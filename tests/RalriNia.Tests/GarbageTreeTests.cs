@@ -1,0 +1,10 @@
+using Xunit;
+
+namespace RalriNia.Tests
+{
+    public class GarbageTreeTests
+    {
+        [Fact]
+        public void Placeholder() { }
+    }
+}
