@@ -1,16 +1,97 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
+using System.Globalization;
 
 namespace RalriNia.Controller.Utilities
 {
+    /// <summary>
+    /// Runs SQL on browser databases. Every call opens its own connection and closes it before
+    /// returning, so a script's attached databases never outlive the call.
+    /// </summary>
     public class SqlLiteUtility
     {
-        public string GetCmdForClearTable(string dbPath, string table, string whereCondition = "") => throw new NotImplementedException();
-        public void ExecuteSQLite3(string dbPath, string sqlScript) => throw new NotImplementedException();
-        public List<int> GetSqliteInt(string dbPath, string sql, params SQLiteParameter[] parameters) => throw new NotImplementedException();
-        public bool TableExists(string dbPath, string table) => throw new NotImplementedException();
-        public List<KeyValuePair<long, string>> GetSqlitePair(string dbPath, string sql) => throw new NotImplementedException();
-        public List<string> GetSQLiteValues(string dbPath, string sql, Func<SQLiteDataReader, string> map) => throw new NotImplementedException();
+        /// <summary>
+        /// The statement that deletes the rows of the table that match the condition (a full
+        /// WHERE clause, or "" for all rows), ending with ';'. A table that the database at
+        /// dbPath lacks gives "", so that one missing table does not fail the whole script.
+        /// </summary>
+        public string GetCmdForClearTable(string dbPath, string table, string whereCondition = "")
+        {
+            if (!TableExists(dbPath, table))
+                return "";
+            return $"DELETE FROM \"{table}\" {whereCondition}".TrimEnd() + ";";
+        }
+
+        /// <summary>
+        /// Runs the whole script, all its statements in order, on one connection.
+        /// </summary>
+        public void ExecuteSQLite3(string dbPath, string sqlScript)
+        {
+            using var connection = Open(dbPath);
+            using var command = new SQLiteCommand(sqlScript, connection);
+            command.ExecuteNonQuery();
+        }
+
+        /// <summary>
+        /// The first column of each row as int; text such as Chrome's meta version is converted.
+        /// </summary>
+        public List<int> GetSqliteInt(string dbPath, string sql, params SQLiteParameter[] parameters)
+        {
+            var values = new List<int>();
+            using var connection = Open(dbPath);
+            using var command = new SQLiteCommand(sql, connection);
+            command.Parameters.AddRange(parameters);
+            using var reader = command.ExecuteReader();
+            while (reader.Read())
+                values.Add(Convert.ToInt32(reader.GetValue(0), CultureInfo.InvariantCulture));
+            return values;
+        }
+
+        /// <summary>
+        /// Whether the database has a table of that name.
+        /// </summary>
+        public bool TableExists(string dbPath, string table)
+        {
+            using var connection = Open(dbPath);
+            using var command = new SQLiteCommand("SELECT count(*) FROM sqlite_master WHERE type = 'table' AND name = @name", connection);
+            command.Parameters.AddWithValue("@name", table);
+            return Convert.ToInt64(command.ExecuteScalar()) > 0;
+        }
+
+        /// <summary>
+        /// The rows as pairs: Key = the first column as long, Value = the second as string.
+        /// </summary>
+        public List<KeyValuePair<long, string>> GetSqlitePair(string dbPath, string sql)
+        {
+            var pairs = new List<KeyValuePair<long, string>>();
+            using var connection = Open(dbPath);
+            using var command = new SQLiteCommand(sql, connection);
+            using var reader = command.ExecuteReader();
+            while (reader.Read())
+                pairs.Add(new KeyValuePair<long, string>(Convert.ToInt64(reader.GetValue(0)), reader.GetValue(1).ToString()));
+            return pairs;
+        }
+
+        /// <summary>
+        /// Each row mapped to a string.
+        /// </summary>
+        public List<string> GetSQLiteValues(string dbPath, string sql, Func<SQLiteDataReader, string> map)
+        {
+            var values = new List<string>();
+            using var connection = Open(dbPath);
+            using var command = new SQLiteCommand(sql, connection);
+            using var reader = command.ExecuteReader();
+            while (reader.Read())
+                values.Add(map(reader));
+            return values;
+        }
+
+        private static SQLiteConnection Open(string dbPath)
+        {
+            var connection = new SQLiteConnection(new SQLiteConnectionStringBuilder { DataSource = dbPath }.ConnectionString);
+            connection.Open();
+            return connection;
+        }
     }
 }
