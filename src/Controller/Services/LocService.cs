@@ -1,7 +1,24 @@
+using System.Resources;
+
 namespace RalriNia.Controller.Services
 {
+    /// <summary>
+    /// The interface strings (Resources/Strings*.resx) in the current UI culture, which the
+    /// program sets from the settings' language at start.
+    /// </summary>
     public static class LocService
     {
-        public static string GetString(string key) => key;
+        /// <summary>
+        /// The strings: Russian as the neutral language, English in the "en" satellite assembly.
+        /// </summary>
+        public static readonly ResourceManager ResourceManager = new ResourceManager("RalriNia.Resources.Strings", typeof(LocService).Assembly);
+
+        /// <summary>
+        /// The string of the key in the current UI culture; the key itself when no string has it.
+        /// </summary>
+        public static string GetString(string key)
+        {
+            return ResourceManager.GetString(key) ?? key;
+        }
     }
 }
