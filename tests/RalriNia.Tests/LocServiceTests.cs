@@ -50,7 +50,7 @@ namespace RalriNia.Tests
                 .Concat(new ConfigCleaner().GetGabageGroups().SelectMany(x => new[] { x.Name + "Title", x.Name + "Desc" }))
                 .Distinct().ToList();
 
-            var resources = new ResourceManager("RalriNia.Resources.Strings", typeof(LocService).Assembly)
+            var resources = new ResourceManager("RalriNia.Localization.Strings", typeof(LocService).Assembly)
                 .GetResourceSet(new CultureInfo(lang), true, false);
 
             Assert.True(keys.Count > 70);

@@ -79,16 +79,5 @@ namespace RalriNia.Tests
             string log = File.ReadAllText(Directory.GetFiles(Path.Combine(temp.Root, "logs")).Single());
             Assert.Contains(settingsPath, log);
         }
-
-        [Fact]
-        public void SaveFailureIsLoggedNotThrown()
-        {
-            SettingsUtility.SettingsPath = Path.Combine(temp.Root, "missing folder", "settings.json");
-
-            SettingsUtility.SaveSettings(SettingsUtility.GetSettings());
-            NLog.LogManager.Shutdown();
-
-            Assert.Single(Directory.GetFiles(Path.Combine(temp.Root, "logs")));
-        }
     }
 }

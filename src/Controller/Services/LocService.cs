@@ -3,7 +3,7 @@ using System.Resources;
 namespace RalriNia.Controller.Services
 {
     /// <summary>
-    /// The interface strings (Resources/Strings*.resx) in the current UI culture, which the
+    /// The interface strings (Localization/Strings*.resx) in the current UI culture, which the
     /// program sets from the settings' language at start.
     /// </summary>
     public static class LocService
@@ -11,7 +11,7 @@ namespace RalriNia.Controller.Services
         /// <summary>
         /// The strings: Russian as the neutral language, English in the "en" satellite assembly.
         /// </summary>
-        public static readonly ResourceManager ResourceManager = new ResourceManager("RalriNia.Resources.Strings", typeof(LocService).Assembly);
+        private static readonly ResourceManager ResourceManager = new ResourceManager("RalriNia.Localization.Strings", typeof(LocService).Assembly);
 
         /// <summary>
         /// The string of the key in the current UI culture; the key itself when no string has it.

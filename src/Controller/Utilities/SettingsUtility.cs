@@ -63,18 +63,11 @@ namespace RalriNia.Controller.Utilities
         }
 
         /// <summary>
-        /// Writes the given settings to the file; a failure is logged.
+        /// Writes the given settings to the file.
         /// </summary>
         public static void SaveSettings(ProgramSettings settings)
         {
-            try
-            {
-                File.WriteAllText(settingsPath, JsonConvert.SerializeObject(settings, Formatting.Indented));
-            }
-            catch (Exception ex)
-            {
-                LoggerService.LogError(ex, "Failed to save the settings file " + settingsPath);
-            }
+            File.WriteAllText(settingsPath, JsonConvert.SerializeObject(settings, Formatting.Indented));
         }
 
         /// <summary>
