@@ -1,8 +1,18 @@
+using RalriNia.Controller.Cleaners;
 using RalriNia.Model;
+using RalriNia.Model.Enums;
+using RalriNia.View.DialogWindow;
+using RalriNia.View.Pages;
+using RalriNia.View.Pages.Garbage;
+using System.Linq;
 using System.Windows;
+using System.Windows.Controls;
 
 namespace RalriNia
 {
+    /// <summary>
+    /// The menu of the groups and the frame the pages navigate in.
+    /// </summary>
     public partial class MainWindow : Window
     {
         public GarbageGroup SelectedGarbageGroup { get; set; }
@@ -10,10 +20,36 @@ namespace RalriNia
         public MainWindow()
         {
             InitializeComponent();
+
+            var garbageGroups = new ConfigCleaner().GetGabageGroups();
+            MainMenu.ItemsSource = garbageGroups;
+            // The program starts on the smart scan.
+            MainMenu.SelectedItem = garbageGroups.First(x => x.Tag == EnumCleanerMenu.SmartScan);
         }
 
         public void MainMenuSetEnableValue(bool isEnabled)
         {
+            MainMenu.IsEnabled = isEnabled;
+        }
+
+        private void MainMenu_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (MainMenu.SelectedItem is GarbageGroup garbageGroup)
+            {
+                SelectedGarbageGroup = garbageGroup;
+                if (garbageGroup.Tag == EnumCleanerMenu.SmartScan)
+                    MainFrame.Navigate(new PageStartSmartScan(garbageGroup));
+                else
+                    MainFrame.Navigate(new PageStart(garbageGroup));
+            }
+        }
+
+        private void btnSettings_Click(object sender, RoutedEventArgs e)
+        {
+            var window = new WindowSettings() { Owner = this };
+            MainOverlay.Visibility = Visibility.Visible;
+            window.ShowDialog();
+            MainOverlay.Visibility = Visibility.Collapsed;
         }
     }
 }
