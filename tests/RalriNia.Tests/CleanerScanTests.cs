@@ -21,7 +21,7 @@ namespace RalriNia.Tests
         private static string[] Names(GarbageDirectory model) => model.Items.Select(x => x.Name).OrderBy(x => x, StringComparer.Ordinal).ToArray();
 
         [Fact]
-        public async Task Chrome_scan_records_cache_and_cookies_and_deletes_nothing()
+        public async Task ChromeScanRecordsCacheAndCookiesAndDeletesNothing()
         {
             using var temp = new TempFolder();
             string cache = temp.CreateFile(ChromeData + "/Default/Cache/data_1", 100);
@@ -45,7 +45,7 @@ namespace RalriNia.Tests
         }
 
         [Fact]
-        public async Task Chrome_clearing_pass_deletes_no_file_by_itself()
+        public async Task ChromeClearingPassDeletesNoFileByItself()
         {
             using var temp = new TempFolder();
             string cache = temp.CreateFile(ChromeData + "/Default/Cache/data_1", 100);
@@ -64,7 +64,7 @@ namespace RalriNia.Tests
         }
 
         [Fact]
-        public async Task Thunderbird_scan_records_profile_caches()
+        public async Task ThunderbirdScanRecordsProfileCaches()
         {
             using var temp = new TempFolder();
             string cache = temp.CreateFile("roaming\\Thunderbird\\Profiles/abc.default/Cache/x", 4);
@@ -78,7 +78,7 @@ namespace RalriNia.Tests
         }
 
         [Fact]
-        public async Task Downloads_scan_reads_three_levels_and_sizes_a_deeper_folder_as_one_item()
+        public async Task DownloadsScanReadsThreeLevelsAndSizesADeeperFolderAsOneItem()
         {
             using var temp = new TempFolder();
             string file = temp.CreateFile("home/Downloads/a.txt", 10);
@@ -98,7 +98,7 @@ namespace RalriNia.Tests
         }
 
         [Fact]
-        public async Task WindowsTrash_scan_records_crash_dumps_only()
+        public async Task WindowsTrashScanRecordsCrashDumpsOnly()
         {
             using var temp = new TempFolder();
             string dump = temp.CreateFile("local/CrashDumps/app.exe.1234.dmp", 40);

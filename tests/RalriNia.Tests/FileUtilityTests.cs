@@ -24,7 +24,7 @@ namespace RalriNia.Tests
         [InlineData("*\\sub", DeleteMode.clearFilesInDir, "data/sub/f2.bin", 2)]
         [InlineData("dat", DeleteMode.deleteDirectory, "", 0)]
         [InlineData("data\\f1.bin", DeleteMode.clearDirectory, "", 0)]
-        public void DeleteByPath_records_the_matches_by_mode(string relativePath, DeleteMode mode, string expected, long size)
+        public void DeleteByPathRecordsTheMatchesByMode(string relativePath, DeleteMode mode, string expected, long size)
         {
             using var temp = new TempFolder();
             string basePath = Path.Combine(temp.Root, "base");
@@ -43,7 +43,7 @@ namespace RalriNia.Tests
         }
 
         [Fact]
-        public void DeleteByPath_records_nothing_without_a_base_path()
+        public void DeleteByPathRecordsNothingWithoutABasePath()
         {
             var service = Service();
 
@@ -54,7 +54,7 @@ namespace RalriNia.Tests
         }
 
         [Fact]
-        public void DeleteByPath_skips_a_file_in_use_when_checking_can_delete()
+        public void DeleteByPathSkipsAFileInUseWhenCheckingCanDelete()
         {
             using var temp = new TempFolder();
             string free = temp.CreateFile("logs/a.log");
@@ -69,7 +69,7 @@ namespace RalriNia.Tests
         }
 
         [Fact]
-        public void ClearTempFolder_records_one_folder_once()
+        public void ClearTempFolderRecordsOneFolderOnce()
         {
             using var temp = new TempFolder();
             temp.CreateFile("tmp/a", 3);
@@ -88,7 +88,7 @@ namespace RalriNia.Tests
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
-        public void ClearJsonByKey_records_the_key_and_removes_it_only_when_checked(bool isChecked)
+        public void ClearJsonByKeyRecordsTheKeyAndRemovesItOnlyWhenChecked(bool isChecked)
         {
             using var temp = new TempFolder();
             string file = temp.CreateFile("Opera Stable/Default/Preferences");
@@ -119,7 +119,7 @@ namespace RalriNia.Tests
         [InlineData(1536, "1.5 KB")]
         [InlineData(3355443, "3.2 MB")]
         [InlineData(1181116006, "1.1 GB")]
-        public void FormatFileSize_picks_the_unit(long bytes, string expected)
+        public void FormatFileSizePicksTheUnit(long bytes, string expected)
         {
             Assert.Equal(expected, new FileUtility().FormatFileSize(bytes));
         }
