@@ -57,13 +57,13 @@ namespace RalriNia.Tests
         public void DeleteByPathSkipsAFileInUseWhenCheckingCanDelete()
         {
             using var temp = new TempFolder();
-            string free = temp.CreateFile("logs/a.log");
-            string held = temp.CreateFile("logs/b.log");
+            string free = temp.CreateFile("trash/a.log");
+            string held = temp.CreateFile("trash/b.log");
             var service = Service();
             service.garbageResult.IsCheckingCanDelete = true;
 
             using (new FileStream(held, FileMode.Open, FileAccess.Read, FileShare.None))
-                new FileUtility().DeleteByPath(temp.Root, "logs\\*.log", DeleteMode.glob, service);
+                new FileUtility().DeleteByPath(temp.Root, "trash\\*.log", DeleteMode.glob, service);
 
             Assert.Equal(free, service.GetModel().Items.Single().Name);
         }

@@ -10,16 +10,8 @@ namespace RalriNia.Tests
     public sealed class LoggerServiceTests : IDisposable
     {
         private readonly TempFolder temp = new TempFolder();
-        private readonly string savedLogsFolder = LoggerService.LogsFolder;
-
-        public LoggerServiceTests()
-        {
-            LoggerService.LogsFolder = Path.Combine(temp.Root, "logs");
-        }
-
         public void Dispose()
         {
-            LoggerService.LogsFolder = savedLogsFolder;
             temp.Dispose();
         }
 

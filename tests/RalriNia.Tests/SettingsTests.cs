@@ -1,4 +1,3 @@
-using RalriNia.Controller.Services;
 using RalriNia.Controller.Utilities;
 using RalriNia.Model.Enums;
 using System;
@@ -12,20 +11,17 @@ namespace RalriNia.Tests
     {
         private readonly TempFolder temp = new TempFolder();
         private readonly string savedSettingsPath = SettingsUtility.SettingsPath;
-        private readonly string savedLogsFolder = LoggerService.LogsFolder;
         private readonly string settingsPath;
 
         public SettingsTests()
         {
             settingsPath = Path.Combine(temp.Root, "settings.json");
             SettingsUtility.SettingsPath = settingsPath;
-            LoggerService.LogsFolder = Path.Combine(temp.Root, "logs");
         }
 
         public void Dispose()
         {
             SettingsUtility.SettingsPath = savedSettingsPath;
-            LoggerService.LogsFolder = savedLogsFolder;
             temp.Dispose();
         }
 
@@ -76,7 +72,7 @@ namespace RalriNia.Tests
             Assert.Equal("ru", settings.Lang);
             Assert.All(settings.GroupForSmartScan.Values, Assert.True);
 
-            string log = File.ReadAllText(Directory.GetFiles(Path.Combine(temp.Root, "logs")).Single());
+            string log = File.ReadAllText(Directory.GetFiles(temp.Logs).Single());
             Assert.Contains(settingsPath, log);
         }
     }

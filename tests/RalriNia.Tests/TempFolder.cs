@@ -1,3 +1,4 @@
+using RalriNia.Controller.Services;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -12,22 +13,25 @@ namespace RalriNia.Tests
     /// <summary>
     /// A temporary folder of the test's own. While it lives, the user folders that the cleaners
     /// read point into it: LocalApplicationData = local, ApplicationData = roaming,
-    /// UserProfile = home.
+    /// UserProfile = home; the error log goes to logs.
     /// </summary>
     public sealed class TempFolder : IDisposable
     {
         private readonly Dictionary<string, string> savedVariables = new Dictionary<string, string>();
+        private readonly string savedLogsFolder = LoggerService.LogsFolder;
 
         public string Root { get; } = Directory.CreateTempSubdirectory("ralrinia-").FullName;
         public string Local => Path.Combine(Root, "local");
         public string Roaming => Path.Combine(Root, "roaming");
         public string Home => Path.Combine(Root, "home");
+        public string Logs => Path.Combine(Root, "logs");
 
         public TempFolder()
         {
             SetVariable("XDG_DATA_HOME", Local);
             SetVariable("XDG_CONFIG_HOME", Roaming);
             SetVariable("HOME", Home);
+            LoggerService.LogsFolder = Logs;
         }
 
         private void SetVariable(string name, string value)
@@ -53,6 +57,7 @@ namespace RalriNia.Tests
         {
             foreach (var variable in savedVariables)
                 Environment.SetEnvironmentVariable(variable.Key, variable.Value);
+            LoggerService.LogsFolder = savedLogsFolder;
             Directory.Delete(Root, true);
         }
     }
