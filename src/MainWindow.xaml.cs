@@ -7,6 +7,7 @@ using RalriNia.View.Pages.Garbage;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Navigation;
 
 namespace RalriNia
 {
@@ -42,6 +43,14 @@ namespace RalriNia
                 else
                     MainFrame.Navigate(new PageStart(garbageGroup));
             }
+        }
+
+        // The pages do their work when loaded, so only the details page's own Back button may go
+        // back in the journal; Backspace, Alt+Left and the mouse's Back button are refused elsewhere.
+        private void MainFrame_Navigating(object sender, NavigatingCancelEventArgs e)
+        {
+            if (e.NavigationMode == NavigationMode.Back && MainFrame.Content is not PageResultDetails)
+                e.Cancel = true;
         }
 
         private void btnSettings_Click(object sender, RoutedEventArgs e)

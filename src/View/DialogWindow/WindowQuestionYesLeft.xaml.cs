@@ -10,9 +10,9 @@ namespace RalriNia.View.DialogWindow
     public partial class WindowQuestionYesLeft : Window
     {
         /// <summary>
-        /// Stays at the enum default if the window is closed without pressing either button.
+        /// No until Yes is pressed, so closing the window without a button answers No.
         /// </summary>
-        public EnumAnswerToQuestion Answer { get; private set; }
+        public EnumAnswerToQuestion Answer { get; private set; } = EnumAnswerToQuestion.No;
 
         /// <summary>
         /// Yes sits on the left of No in this window's layout.

@@ -9,9 +9,9 @@ namespace RalriNia.View.DialogWindow
     public partial class WindowQuestionYesRight : Window
     {
         /// <summary>
-        /// Left at the enum default when the window is closed any other way than with the buttons.
+        /// No until Yes is pressed, so closing the window without a button answers No.
         /// </summary>
-        public EnumAnswerToQuestion Answer { get; private set; }
+        public EnumAnswerToQuestion Answer { get; private set; } = EnumAnswerToQuestion.No;
 
         /// <summary>
         /// Same as the YesLeft dialog, but with Yes placed to the right of No.

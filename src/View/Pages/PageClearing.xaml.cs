@@ -130,9 +130,8 @@ namespace RalriNia.View.Pages
                 if (IsSmartScan is false)
                 {
                     // In the normal scan the first group's apps decide the mode: if none is
-                    // visible, whole groups are listed and deleted; otherwise the visible apps of
-                    // the first checked group are listed individually. ElementAt(0) throws when
-                    // the list is empty.
+                    // visible, whole groups are listed and deleted; otherwise the checked apps of
+                    // the checked group are listed individually.
                     isGroupClearing = garbageGroups.ElementAt(0).GarbageApp.All(x => x.IsVisible is false);
                 }
 
@@ -142,7 +141,7 @@ namespace RalriNia.View.Pages
                 if (isGroupClearing)
                     garbageItems = garbageGroupsChecked.Cast<GarbageBase>().ToList();
                 else
-                    garbageItems = garbageGroupsChecked.ElementAt(0).GarbageApp.Where(x => x.IsCheckedOrNull()).Cast<GarbageBase>().ToList();
+                    garbageItems = garbageGroupsChecked.SelectMany(x => x.GarbageApp).Where(x => x.IsCheckedOrNull()).Cast<GarbageBase>().ToList();
 
                 var resultClearingStruct = new ObservableCollection<ResultClearingStruct>();
                 foreach (var garbageItem in garbageItems)
