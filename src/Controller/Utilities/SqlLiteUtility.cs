@@ -38,14 +38,7 @@ namespace RalriNia.Controller.Utilities
         /// </summary>
         public List<int> GetSqliteInt(string dbPath, string sql, params SQLiteParameter[] parameters)
         {
-            var values = new List<int>();
-            using var connection = Open(dbPath);
-            using var command = new SQLiteCommand(sql, connection);
-            command.Parameters.AddRange(parameters);
-            using var reader = command.ExecuteReader();
-            while (reader.Read())
-                values.Add(Convert.ToInt32(reader.GetValue(0), CultureInfo.InvariantCulture));
-            return values;
+            return Read(dbPath, sql, reader => Convert.ToInt32(reader.GetValue(0), CultureInfo.InvariantCulture), parameters);
         }
 
         /// <summary>
@@ -64,13 +57,7 @@ namespace RalriNia.Controller.Utilities
         /// </summary>
         public List<KeyValuePair<long, string>> GetSqlitePair(string dbPath, string sql)
         {
-            var pairs = new List<KeyValuePair<long, string>>();
-            using var connection = Open(dbPath);
-            using var command = new SQLiteCommand(sql, connection);
-            using var reader = command.ExecuteReader();
-            while (reader.Read())
-                pairs.Add(new KeyValuePair<long, string>(Convert.ToInt64(reader.GetValue(0)), reader.GetValue(1).ToString()));
-            return pairs;
+            return Read(dbPath, sql, reader => new KeyValuePair<long, string>(Convert.ToInt64(reader.GetValue(0)), reader.GetValue(1).ToString()));
         }
 
         /// <summary>
@@ -78,9 +65,18 @@ namespace RalriNia.Controller.Utilities
         /// </summary>
         public List<string> GetSQLiteValues(string dbPath, string sql, Func<SQLiteDataReader, string> map)
         {
-            var values = new List<string>();
+            return Read(dbPath, sql, map);
+        }
+
+        /// <summary>
+        /// Runs the query on its own connection and maps each row.
+        /// </summary>
+        private static List<T> Read<T>(string dbPath, string sql, Func<SQLiteDataReader, T> map, params SQLiteParameter[] parameters)
+        {
+            var values = new List<T>();
             using var connection = Open(dbPath);
             using var command = new SQLiteCommand(sql, connection);
+            command.Parameters.AddRange(parameters);
             using var reader = command.ExecuteReader();
             while (reader.Read())
                 values.Add(map(reader));
