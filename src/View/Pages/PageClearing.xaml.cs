@@ -204,7 +204,7 @@ namespace RalriNia.View.Pages
                 TotalSize = garbageGroupsChecked.Sum(x => x.TotalSize);
                 // After this only the unchecked leftovers remain; they are then rechecked and
                 // reset to the recommended values for the finish page.
-                garbageGroups = GetUnCheckedItems(garbageGroups);
+                garbageGroups = this.garbageGroups = GetUnCheckedItems(garbageGroups);
 
                 var clClass = new GarbageUtility();
                 foreach (var garbageGroup in garbageGroups)

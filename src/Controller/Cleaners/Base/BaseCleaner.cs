@@ -82,8 +82,8 @@ namespace RalriNia.Controller.Cleaners.Base
 		}
 
 		/// <summary>
-		/// Swallows every exception and turns a null service into an empty GarbageDirectory, so
-		/// callers always get an object.
+		/// Logs every exception but a cancel and turns a null service into an empty
+		/// GarbageDirectory, so callers always get an object.
 		/// </summary>
 		public async Task<GarbageDirectory> ConditionalExecutor(GarbageCategory garbageCategory, GarbageResult garbageResult)
 		{
@@ -98,8 +98,9 @@ namespace RalriNia.Controller.Cleaners.Base
 			{
 				return new GarbageDirectory();
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				LoggerService.LogError(ex, "Error running the category " + garbageCategory.Name);
 				return new GarbageDirectory();
 			}
 		}

@@ -437,7 +437,7 @@ namespace RalriNia.Controller.Cleaners.Browsers
 				// ("NOT LIKE %page/%") в where запрос
 				var bookmarkedUrlsDomains = bookmarkedSitesUrlList.Select(x => RemovePathFromUrl(x)).ToList();
 
-				var ignoredIconsId = id_urlAllIcons.Where(pair => !bookmarkedUrlsDomains.Contains(RemovePathFromUrl(pair.Value)) || new Uri(pair.Value).AbsolutePath.Count(ch => ch == '/') > 1)
+				var ignoredIconsId = id_urlAllIcons.Where(pair => !bookmarkedUrlsDomains.Contains(RemovePathFromUrl(pair.Value)) || new Uri(RemoveFakeFaviconPrefix(pair.Value)).AbsolutePath.Count(ch => ch == '/') > 1)
 					.Select(pair => pair.Key).ToList();
 
 				// Delete favicons of sites that are not bookmarked and of nested pages of bookmarked sites
@@ -464,15 +464,16 @@ namespace RalriNia.Controller.Cleaners.Browsers
 		{
 			if (!string.IsNullOrEmpty(url))
 			{
-				// TrimStart removes any leading characters from that character set, not the exact
-				// prefix, so it can also strip leading letters of the URL itself.
-				url = url.TrimStart("fake-favicon-uri:".ToCharArray());
+				url = RemoveFakeFaviconPrefix(url);
 				Uri originalUri = new Uri(url);
 				var shortenedUriBuilder = new UriBuilder(originalUri.Scheme, originalUri.Host);
 				return shortenedUriBuilder.ToString();
 			}
 			return "";
 		}
+
+		private static string RemoveFakeFaviconPrefix(string url) =>
+			url.StartsWith("fake-favicon-uri:", StringComparison.Ordinal) ? url.Substring("fake-favicon-uri:".Length) : url;
 	}
 
 }

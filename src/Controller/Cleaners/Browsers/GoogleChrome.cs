@@ -117,7 +117,7 @@ namespace RalriNia.Controller.Cleaners.Browsers
 						// "GPUCache" here is relative to the profile, unlike the Storage\ext
 						// pattern above, which reaches extension GPU caches.
 						fileUtility.DeleteByPath(profile, @"GPUCache", DeleteMode.clearFilesInDir, garbageResultService);
-						fileUtility.DeleteByPath(profile, @"Default\Application Cache", DeleteMode.clearDirectory, garbageResultService);
+						fileUtility.DeleteByPath(profile, @"Application Cache", DeleteMode.clearDirectory, garbageResultService);
 						fileUtility.DeleteByPath(profile, @"Cache", DeleteMode.clearFilesInDir, garbageResultService);
 						fileUtility.DeleteByPath(profile, @"Code Cache", DeleteMode.clearFilesInDir, garbageResultService);
 						fileUtility.DeleteByPath(profile, @"Media Cache", DeleteMode.clearFilesInDir, garbageResultService);

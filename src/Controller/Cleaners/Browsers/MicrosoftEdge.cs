@@ -140,9 +140,7 @@ namespace RalriNia.Controller.Cleaners.Browsers
                         // Storage\ext is reached.
                         fileUtility.DeleteByPath(profile, @"Storage\ext\*\*def\GPUCache", DeleteMode.clearDirectory, directoryService);
                         fileUtility.DeleteByPath(profile, @"GPUCache", DeleteMode.clearFilesInDir, directoryService);
-                        // This path is relative to each profile folder, so it only matches a
-                        // nested "Default" directory inside a profile.
-                        fileUtility.DeleteByPath(profile, @"Default\Application Cache", DeleteMode.clearDirectory, directoryService);
+                        fileUtility.DeleteByPath(profile, @"Application Cache", DeleteMode.clearDirectory, directoryService);
                         fileUtility.DeleteByPath(profile, @"Cache", DeleteMode.clearDirectory, directoryService);
                         fileUtility.DeleteByPath(profile, @"Code Cache", DeleteMode.clearFilesInDir, directoryService);
                         fileUtility.DeleteByPath(profile, @"Media Cache", DeleteMode.clearFilesInDir, directoryService);

@@ -129,7 +129,7 @@ namespace RalriNia.Controller.Cleaners.Browsers
 						fileUtility.DeleteByPath(item, @"Storage\ext\*\*def\GPUCache", DeleteMode.clearDirectory, garbageDirectoryService);
 						fileUtility.DeleteByPath(item, "GPUCache", DeleteMode.clearFilesInDir, garbageDirectoryService);
 
-						fileUtility.DeleteByPath(item, @"Default\Application Cache", DeleteMode.clearDirectory, garbageDirectoryService);
+						fileUtility.DeleteByPath(item, @"Application Cache", DeleteMode.clearDirectory, garbageDirectoryService);
 						fileUtility.DeleteByPath(item, "Cache", DeleteMode.clearFilesInDir, garbageDirectoryService);
 						fileUtility.DeleteByPath(item, "Code Cache", DeleteMode.clearFilesInDir, garbageDirectoryService);
 						fileUtility.DeleteByPath(item, "Media Cache", DeleteMode.clearFilesInDir, garbageDirectoryService);

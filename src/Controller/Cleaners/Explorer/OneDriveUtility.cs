@@ -20,11 +20,11 @@ namespace RalriNia.Controller.Cleaners.Explorer
         // Используем DllImport для вызова необходимых нативных методов из Windows API 
 
         // Метод для установки атрибутов файла (например, для закрепления или откепления файла)
-        [DllImport("kernel32.dll", SetLastError = true)]
+        [DllImport("kernel32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
         static extern bool SetFileAttributes(string lpFileName, FileAttributes dwFileAttributes);
 
         // Метод для получения информации о файле
-        [DllImport("kernel32.dll", SetLastError = true)]
+        [DllImport("kernel32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
         static extern bool GetFileAttributesEx(string lpFileName, GET_FILEEX_INFO_LEVELS fInfoLevelId, out WIN32_FILE_ATTRIBUTE_DATA lpFileInformation);
 
         // Перечисление атрибутов файлов и директорий

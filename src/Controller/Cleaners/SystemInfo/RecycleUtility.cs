@@ -81,10 +81,11 @@ namespace RalriNia.Controller.Cleaners.SystemInfo
 
                     int countTotal = recycleBin.Items().Count;
 
-                    // Every item counts as selected only when the checked count equals the bin's
-                    // item count; then the whole bin is emptied in one call instead of item by
-                    // item.
-                    bool isAll = countTotal == garbageResult.garbageItems.Count(x => x.IsChecked == true);
+                    // Every item counts as selected only when the checked items are exactly the
+                    // bin's items, by their paths in the bin; then the whole bin is emptied in one
+                    // call instead of item by item.
+                    var checkedPaths = garbageResult.garbageItems.Where(x => x.IsChecked == true).Select(x => x.Name).ToList();
+                    bool isAll = countTotal == checkedPaths.Count && recycleBin.Items().Cast<Shell32.FolderItem>().All(item => checkedPaths.Contains(item.Path));
 
                     if (isAll)
                     {
@@ -105,9 +106,9 @@ namespace RalriNia.Controller.Cleaners.SystemInfo
                     {
                         foreach (Shell32.FolderItem item in recycleBin.Items())
                         {
-                            // Items are matched by display name only, so two bin entries with the
-                            // same name are both deleted when that name is checked.
-                            if (garbageResult.garbageItems.Where(x => x.IsChecked == true && string.Equals(item.Name, x.Name)).FirstOrDefault() != null)
+                            // Items are matched by their path in the bin, so of two bin entries with
+                            // the same name only the checked one is deleted.
+                            if (garbageResult.garbageItems.Where(x => x.IsChecked == true && string.Equals(item.Path, x.Name)).FirstOrDefault() != null)
                             {
                                 SHFILEOPSTRUCT fileOp = new SHFILEOPSTRUCT
                                 {
@@ -162,7 +163,8 @@ namespace RalriNia.Controller.Cleaners.SystemInfo
                     if (item.IsLink)
                     {
                         GarbageFile garbageItem = new GarbageFile();
-                        garbageItem.Name = item.Name;
+                        garbageItem.Name = item.Path;
+                        garbageItem.TitleName = item.Name;
                         garbageItem.Size = item.Size;
                         garbageItem.Parent = garbageCategoryDirectoryService.GetModel();
                         garbageCategoryDirectoryService.AddItem(garbageItem);
@@ -177,7 +179,8 @@ namespace RalriNia.Controller.Cleaners.SystemInfo
                         if (IsFile(path))
                         {
                             GarbageFile garbageItem = new GarbageFile();
-                            garbageItem.Name = item.Name;
+                            garbageItem.Name = item.Path;
+                            garbageItem.TitleName = item.Name;
                             garbageItem.Size = GetFileSizeFromPath(path);
                             garbageItem.Parent = garbageCategoryDirectoryService.GetModel();
                             garbageCategoryDirectoryService.AddItem(garbageItem);
@@ -185,7 +188,8 @@ namespace RalriNia.Controller.Cleaners.SystemInfo
                         else if (IsFolder(path))
                         {
                             GarbageDirectory garbageItem = new GarbageDirectory();
-                            garbageItem.Name = item.Name;
+                            garbageItem.Name = item.Path;
+                            garbageItem.TitleName = item.Name;
                             garbageItem.Size = GetFolderSizeFromPath(path);
                             garbageItem.Parent = garbageCategoryDirectoryService.GetModel();
                             garbageCategoryDirectoryService.AddItem(garbageItem);
@@ -263,9 +267,9 @@ namespace RalriNia.Controller.Cleaners.SystemInfo
                 long folderSize = 0;
                 DirectoryInfo dirInfo = new DirectoryInfo(folderPath);
 
-                // Any unreadable subfolder makes GetFiles throw, so one denied folder fails the
-                // size of the whole item.
-                foreach (FileInfo fileInfo in dirInfo.GetFiles("*", SearchOption.AllDirectories))
+                // Unreadable subfolders are skipped, so one denied folder leaves out only its own
+                // files.
+                foreach (FileInfo fileInfo in dirInfo.EnumerateFiles("*", new EnumerationOptions { RecurseSubdirectories = true, AttributesToSkip = 0 }))
                 {
                     folderSize += fileInfo.Length;
                 }

@@ -44,8 +44,8 @@ namespace RalriNia.View.Pages.Setting
             {
                 // Flush and shutdown NLog loggers to release any file locks
                 LogManager.Flush();
-                // Shutting down closes the log files so they can be read into the archive; until
-                // the finally block, logging is off.
+                // Shutting down closes the log files so they can be read into the archive; the
+                // next LoggerService entry configures NLog again.
                 LogManager.Shutdown();
 
                 string logsFolderPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "logs");
@@ -53,7 +53,7 @@ namespace RalriNia.View.Pages.Setting
                 // Check if the logs folder exists
                 if (!Directory.Exists(logsFolderPath))
                 {
-                    // Logged while NLog is shut down, so this entry may not be written.
+                    // Logged after the shutdown: LoggerService configures NLog again for it.
                     LoggerService.LogError("The logs folder does not exist. " + logsFolderPath);
                     return;
                 }
@@ -89,7 +89,7 @@ namespace RalriNia.View.Pages.Setting
             }
             catch (Exception ex)
             {
-                // Errors here are logged after shutdown, so they may be lost as well.
+                // Logged after the shutdown as well, so NLog is configured again for it.
                 LoggerService.LogError(ex, "Failed to save error report");
             }
             finally
