@@ -5,18 +5,18 @@ namespace RalriNia.Model.Garbage
 {
     public class GarbageResult
     {
-        GaldeVexMode JMode;
+        GaldeVexMode mode;
         /// <summary>
         /// The mode is set only here, so both mode flags stay constant for the object's life.
         /// </summary>
-        public GarbageResult(GaldeVexMode JMode)
+        public GarbageResult(GaldeVexMode mode)
         {
-            this.JMode = JMode;
+            this.mode = mode;
         }
         public bool IsCheckingCanDelete = false;
 
-        public bool IsAnalizeMode => JMode.Equals(GaldeVexMode.Analize);
-        public bool IsClearingMode => JMode.Equals(GaldeVexMode.Clearing);
+        public bool IsAnalizeMode => mode.Equals(GaldeVexMode.Analize);
+        public bool IsClearingMode => mode.Equals(GaldeVexMode.Clearing);
 
         public List<GarbageFile> garbageItems;
 
