@@ -18,10 +18,10 @@ namespace RalriNia.View
         {
             InitializeComponent();
             // The job is awaited only once the window has been drawn, so the dialog shows first.
-            ContentRendered += MainWindow_ContentRendered;
+            ContentRendered += Window_ContentRendered;
         }
 
-        private void MainWindow_ContentRendered(object sender, EventArgs e)
+        private void Window_ContentRendered(object sender, EventArgs e)
         {
             StartTask();
         }

@@ -26,11 +26,11 @@ namespace RalriNia.View.DialogWindow
             // SettingsUtility.GetSettings() directly.
             programSettings = SettingsUtility.GetSettings();
 
-            this.Loaded += MainWindow_Loaded;
-            this.Closing += MainWindow_Closing;
+            this.Loaded += Window_Loaded;
+            this.Closing += Window_Closing;
         }
 
-        private void MainWindow_Loaded(object sender, RoutedEventArgs e)
+        private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             // Sets the title bar color once the window exists, since it needs the window's native
             // handle.
@@ -41,7 +41,7 @@ namespace RalriNia.View.DialogWindow
             btnGeneral.IsChecked = true;
         }
 
-        private void MainWindow_Closing(object? sender, CancelEventArgs e)
+        private void Window_Closing(object? sender, CancelEventArgs e)
         {
             // Saves again on close, after the current page's own save on unload.
             SettingsUtility.SaveSettings(programSettings);

@@ -36,17 +36,17 @@ namespace RalriNia.View.Pages
             this.IsSmartScan = IsSmartScan;
             CustomProgressBar.Value = 0;
 
-            Loaded += PageGarbageScaning_Loaded;
-            Unloaded += PageScanning_Unloaded;
+            Loaded += Page_Loaded;
+            Unloaded += Page_Unloaded;
         }
 
-        private void PageScanning_Unloaded(object sender, RoutedEventArgs e)
+        private void Page_Unloaded(object sender, RoutedEventArgs e)
         {
             LottieAnimation.StopAnimation();
         }
 
         //methods
-        private async void PageGarbageScaning_Loaded(object sender, RoutedEventArgs e)
+        private async void Page_Loaded(object sender, RoutedEventArgs e)
         {
             // Runs before clearing so that browsers left open are unchecked before the item list
             // and progress count are built.

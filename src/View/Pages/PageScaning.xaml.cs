@@ -40,16 +40,16 @@ namespace RalriNia.View.Pages
             this.selectedGarbageGroup = selectedGarbageGroup;
             IsSmartScan = selectedGarbageGroup.Tag == EnumCleanerMenu.SmartScan;
 
-            Loaded += PageGarbageScaning_Loaded;
-            Unloaded += PageScanning_Unloaded;
+            Loaded += Page_Loaded;
+            Unloaded += Page_Unloaded;
         }
 
-        private void PageScanning_Unloaded(object sender, RoutedEventArgs e)
+        private void Page_Unloaded(object sender, RoutedEventArgs e)
         {
             LottieAnimation.StopAnimation();
         }
 
-        private async void PageGarbageScaning_Loaded(object sender, RoutedEventArgs e)
+        private async void Page_Loaded(object sender, RoutedEventArgs e)
         {
             // Runs after the page is shown, so the scan progress is visible; navigation to results
             // happens even when the scan failed, with an empty list.

@@ -35,10 +35,10 @@ namespace RalriNia.View.Pages
             // Cleaning is only offered when at least one item is checked or in the null state; an
             // empty result leaves the button disabled.
             btnClear.IsEnabled = garbageGroups.Sum(x => x.CountIsCheckedOrNullItems) > 0;
-            Unloaded += PageScanning_Unloaded;
+            Unloaded += Page_Unloaded;
         }
 
-        private void PageScanning_Unloaded(object sender, RoutedEventArgs e)
+        private void Page_Unloaded(object sender, RoutedEventArgs e)
         {
             LottieAnimation.StopAnimation();
         }

@@ -19,7 +19,7 @@ namespace RalriNia.View.Pages
         public PageStart(GarbageGroup selectedGarbageGroup)
         {
             InitializeComponent();
-            Unloaded += PageScanning_Unloaded;
+            Unloaded += Page_Unloaded;
             this.selectedGarbageGroup = selectedGarbageGroup;
 
             // Tags without a case below leave the page with an empty title, description and
@@ -191,7 +191,7 @@ namespace RalriNia.View.Pages
             GridLottieAnimation.DataContext = animation;
         }
 
-        private void PageScanning_Unloaded(object sender, RoutedEventArgs e)
+        private void Page_Unloaded(object sender, RoutedEventArgs e)
         {
             LottieAnimation.StopAnimation();
         }

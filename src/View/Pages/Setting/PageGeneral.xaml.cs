@@ -23,7 +23,7 @@ namespace RalriNia.View.Pages.Setting
             InitializeComponent();
 
             this.programSettings = programSettings;
-            this.Loaded += MainWindow_Loaded;
+            this.Loaded += Page_Loaded;
             this.Unloaded += Page_Unloaded;
         }
 
@@ -31,7 +31,7 @@ namespace RalriNia.View.Pages.Setting
         /// Runs on every load, so switching back to this page re-reads autorun and language from
         /// the shared settings.
         /// </summary>
-        private void MainWindow_Loaded(object sender, RoutedEventArgs e)
+        private void Page_Loaded(object sender, RoutedEventArgs e)
         {
             chIsAutoRun.IsChecked = SettingsUtility.GetSettings().IsAutoRun;
             LoadLanguages();

@@ -21,7 +21,7 @@ namespace RalriNia.View.Pages.Setting
             InitializeComponent();
 
             this.programSettings = programSettings;
-            this.Loaded += MainWindow_Loaded;
+            this.Loaded += Page_Loaded;
             this.Unloaded += Page_Unloaded;
         }
 
@@ -45,7 +45,7 @@ namespace RalriNia.View.Pages.Setting
             SettingsUtility.SaveSettings();
         }
 
-        private void MainWindow_Loaded(object sender, RoutedEventArgs e)
+        private void Page_Loaded(object sender, RoutedEventArgs e)
         {
             // Получаем настоящие назване групп мусора
             List<GarbageGroup> list = new ConfigCleaner().GetGabageGroups().Where(x => x.Tag != Model.Enums.EnumCleanerMenu.SmartScan).ToList();
