@@ -95,7 +95,7 @@ namespace RalriNia.View.Pages
                         {
                             var listNameGarbageApp = isRunningApp.Select(x => x.Name).ToList();
 
-                            var clClass = new GarbageUtility();
+                            var garbageUtility = new GarbageUtility();
                             foreach (var notClosedApp in processesWindow)
                             {
                                 if (listNameGarbageApp.Contains(notClosedApp.Name))
@@ -105,8 +105,8 @@ namespace RalriNia.View.Pages
                                     // the progress count below both leave this browser out.
                                     notClosedApp.IsChecked = false;
 
-                                    clClass.ChangeChildStatus(notClosedApp, false);
-                                    clClass.ChangeParentStatus(notClosedApp);
+                                    garbageUtility.ChangeChildStatus(notClosedApp, false);
+                                    garbageUtility.ChangeParentStatus(notClosedApp);
                                 }
                             }
                         }
@@ -206,11 +206,11 @@ namespace RalriNia.View.Pages
                 // reset to the recommended values for the finish page.
                 garbageGroups = this.garbageGroups = GetUnCheckedItems(garbageGroups);
 
-                var clClass = new GarbageUtility();
+                var garbageUtility = new GarbageUtility();
                 foreach (var garbageGroup in garbageGroups)
                 {
                     garbageGroup.IsChecked = true;
-                    clClass.ChangeChildStatus(garbageGroup, true);
+                    garbageUtility.ChangeChildStatus(garbageGroup, true);
                 }
 
                 new GarbageUtility().SetItemsToRecommendedValues(garbageGroups, IsSmartScan);

@@ -65,7 +65,7 @@ namespace RalriNia.Controller.Cleaners.Browsers
 					TitleName = LocService.GetString("CacheFiles"),
 					Description = LocService.GetString("BrowserFireFoxScaning"),
 					Icon = new MenuIcon { Name = "GarbageBrowserCache", Height = 30, Width = 30 },
-					funcClearing = (e) => ClearCache(e)
+					funcClearing = (result) => ClearCache(result)
 				},
 
 				// История Firefox(история посещений, строка поиска и история загрузок)
@@ -75,7 +75,7 @@ namespace RalriNia.Controller.Cleaners.Browsers
 					TitleName = LocService.GetString("BrowserHistory"),
 					Description = LocService.GetString("BrowserFireFoxScaning"),
 					Icon = new MenuIcon { Name = "GarbageBrowserHistory", Height = 30, Width = 30 },
-					funcClearing = (p) => ClearHistory(p)
+					funcClearing = (result) => ClearHistory(result)
 				},
 
 				// Файлы cookie Firefox
@@ -85,7 +85,7 @@ namespace RalriNia.Controller.Cleaners.Browsers
 					TitleName = LocService.GetString("CookieFiles"),
 					Description = LocService.GetString("BrowserFireFoxScaning"),
 					Icon = new MenuIcon { Name = "GarbageBrowserCookie", Height = 30, Width = 30 },
-					funcClearing = (s) => ClearCookies(s)
+					funcClearing = (result) => ClearCookies(result)
 				},
 			};
 		}

@@ -58,7 +58,7 @@ namespace RalriNia.Controller.Cleaners.Browsers
 					TitleName = LocService.GetString("CacheFiles"),
 					Description = LocService.GetString("BrowserChromeScaning"),
 					Icon = new MenuIcon { Name = "GarbageBrowserCache", Height = 30, Width = 30 },
-					funcClearing = (e) => ClearCache(e)
+					funcClearing = (result) => ClearCache(result)
 				},
 
 				// История Google Chrome (история посещений, строка поиска и истории загрузок)
@@ -68,7 +68,7 @@ namespace RalriNia.Controller.Cleaners.Browsers
 					TitleName = LocService.GetString("BrowserHistory"),
 					Description = LocService.GetString("BrowserChromeScaning"),
 					Icon = new MenuIcon { Name = "GarbageBrowserHistory", Height = 30, Width = 30 },
-					funcClearing = (p) => ClearHistory(p)
+					funcClearing = (result) => ClearHistory(result)
 				},
 
 				// Файлы cookie Google Chrome 
@@ -78,7 +78,7 @@ namespace RalriNia.Controller.Cleaners.Browsers
 					TitleName = LocService.GetString("CookieFiles"),
 					Description = LocService.GetString("BrowserChromeScaning"),
 					Icon = new MenuIcon { Name = "GarbageBrowserCookie", Height = 30, Width = 30 },
-					funcClearing = (s) => ClearCookies(s)
+					funcClearing = (result) => ClearCookies(result)
 				},
 			};
 		}

@@ -82,7 +82,7 @@ namespace RalriNia.Controller.Cleaners.Browsers
                         Height = 30,
                         Width = 30  
                     },
-                    funcClearing = (e) => ClearCache(e)
+                    funcClearing = (result) => ClearCache(result)
                 },
                 new GarbageCategory()
                 {
@@ -95,7 +95,7 @@ namespace RalriNia.Controller.Cleaners.Browsers
                         Height = 30,
                         Width = 30
                     },
-                    funcClearing = (p) => ClearHistory(p)
+                    funcClearing = (result) => ClearHistory(result)
                 },
                 new GarbageCategory()
                 {
@@ -108,7 +108,7 @@ namespace RalriNia.Controller.Cleaners.Browsers
                         Height = 30,
                         Width = 30                        
                     },
-                    funcClearing = (s) => ClearCookies(s)
+                    funcClearing = (result) => ClearCookies(result)
                 }
             };
         }

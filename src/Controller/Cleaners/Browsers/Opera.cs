@@ -78,7 +78,7 @@ namespace RalriNia.Controller.Cleaners.Browsers
                         Height = 30,
                         Width = 30  
                     },
-                    funcClearing = (e) => ClearCache(e)
+                    funcClearing = (result) => ClearCache(result)
                 },
                 new GarbageCategory()
                 {
@@ -91,7 +91,7 @@ namespace RalriNia.Controller.Cleaners.Browsers
                         Height = 30,
                         Width = 30
                     },
-                    funcClearing = (p) => ClearHistory(p)
+                    funcClearing = (result) => ClearHistory(result)
                 },
                 new GarbageCategory()
                 {
@@ -104,7 +104,7 @@ namespace RalriNia.Controller.Cleaners.Browsers
                         Height = 30,
                         Width = 30                        
                     },
-                    funcClearing = (s) => ClearCookies(s)
+                    funcClearing = (result) => ClearCookies(result)
                 }
             };
         }

@@ -62,7 +62,7 @@ namespace RalriNia.Controller.Cleaners.Mails
                     Description = LocService.GetString("MailThunderbirdScan"),
                     Icon = new MenuIcon()
                         { Name = "GarbageBrowserCache", Height = 30, Width = 30},
-                    funcClearing = (e) => ClearCache(e)
+                    funcClearing = (result) => ClearCache(result)
                 },
                 new GarbageCategory()
                 {
@@ -71,7 +71,7 @@ namespace RalriNia.Controller.Cleaners.Mails
                     Icon = new MenuIcon()
                         { Name = "GarbageBrowserCookie", Height = 30, Width = 30},
                     Description = LocService.GetString("MailThunderbirdScan"),
-                    funcClearing = (async e => await ClearCookies(e))
+                    funcClearing = (async result => await ClearCookies(result))
                 },
             };
         }

@@ -64,7 +64,7 @@ namespace RalriNia.Controller.Cleaners.Mails
                     Description = LocService.GetString("MailWindowsScan"),
                     Icon = new MenuIcon()
                         { Name = "GarbageBrowserCache", Height = 30, Width = 30},
-                    funcClearing = (e) => ClearCache(e)
+                    funcClearing = (result) => ClearCache(result)
                 },
                 //categories[1]
                 new GarbageCategory()
@@ -74,7 +74,7 @@ namespace RalriNia.Controller.Cleaners.Mails
                     Description = LocService.GetString("MailWindowsScan"),
                     Icon = new MenuIcon()
                         { Name = "GarbageMailApps", Height = 30, Width = 30},
-                    funcClearing = (async e => await ClearAttachments(e))
+                    funcClearing = (async result => await ClearAttachments(result))
                 },
             };
         }

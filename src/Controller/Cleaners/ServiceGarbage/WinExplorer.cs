@@ -54,28 +54,28 @@ namespace RalriNia.Controller.Cleaners.ServiceGarbage
                     // selections that refer to it.
                     Name = "mru",
                     TitleName = LocService.GetString("MRU"),
-                    funcClearing = (e) => ClearMRU(e)
+                    funcClearing = (result) => ClearMRU(result)
                 },
                 //categories[1]
                 new GarbageCategory()
                 {
                     Name = "recentDocs",
                     TitleName = LocService.GetString("RecentDocs"),
-                    funcClearing = (async e => await ClearRecentDocuments(e))
+                    funcClearing = (async result => await ClearRecentDocuments(result))
                 },
                 //categories[2]
                 new GarbageCategory()
                 {
                     Name = "menuRun",
                     TitleName = LocService.GetString("WinMenuRun"),
-                    funcClearing = (async e => await ClearMenuRun(e))
+                    funcClearing = (async result => await ClearMenuRun(result))
                 },
                 //categories[3]
                 new GarbageCategory()
                 {
                     Name = "searchHistory",
                     TitleName = LocService.GetString("SearchHistory"),
-                    funcClearing = (async e => await ClearSearchHistory(e))
+                    funcClearing = (async result => await ClearSearchHistory(result))
                 },
             };
         }

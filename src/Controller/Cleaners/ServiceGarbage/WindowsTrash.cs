@@ -59,9 +59,9 @@ namespace RalriNia.Controller.Cleaners.ServiceGarbage
                     Name = "oneDrive",
                     TitleName="One Drive",
                     Description = LocService.GetString("OneDriveScan"),
-                    funcClearing = async e =>
+                    funcClearing = async result =>
                     {
-                        return await ClearOneDrive(e);
+                        return await ClearOneDrive(result);
 
                     }
                 },
@@ -69,9 +69,9 @@ namespace RalriNia.Controller.Cleaners.ServiceGarbage
                     Name = "sysLogs",
                     TitleName = LocService.GetString("SystemLogs"),
                     Description =  LocService.GetString("SystemLogs"),
-                    funcClearing = async p =>
+                    funcClearing = async result =>
                     {
-                        return await ClearSysLogs(p);
+                        return await ClearSysLogs(result);
 
                     }
                 },
@@ -79,9 +79,9 @@ namespace RalriNia.Controller.Cleaners.ServiceGarbage
                     Name = "bagReports",
                     TitleName = LocService.GetString("BagReports"),
                     Description =  LocService.GetString("BagReports"),
-                    funcClearing = async s =>
+                    funcClearing = async result =>
                     {
-                        return await ClearBagReports(s);
+                        return await ClearBagReports(result);
 
                     }
                 },
@@ -89,9 +89,9 @@ namespace RalriNia.Controller.Cleaners.ServiceGarbage
                     Name ="etl",
                      TitleName = LocService.GetString("EventTrackingLogs"),
                     Description =  LocService.GetString("EventTrackingLogs"),
-                    funcClearing = async x =>
+                    funcClearing = async result =>
                     {
-                        return await ClearEventTraceLogs(x);
+                        return await ClearEventTraceLogs(result);
 
                     }
                 },
@@ -99,9 +99,9 @@ namespace RalriNia.Controller.Cleaners.ServiceGarbage
                     Name = "memDump",
                      TitleName =  LocService.GetString("MemoryDumps"),
                     Description =  LocService.GetString("MemoryDumps"),
-                        funcClearing = async y =>
+                        funcClearing = async result =>
                     {
-                        return await ClearMemDump(y);
+                        return await ClearMemDump(result);
 
                     }
                 },
@@ -109,9 +109,9 @@ namespace RalriNia.Controller.Cleaners.ServiceGarbage
                     Name= "tempFolder",
                      TitleName = LocService.GetString("TempFiles"),
                     Description =  LocService.GetString("TempFiles"),
-                    funcClearing = async e =>
+                    funcClearing = async result =>
                     {
-                        return await ClearTempFolder(e);
+                        return await ClearTempFolder(result);
 
                     }
                 },
@@ -119,9 +119,9 @@ namespace RalriNia.Controller.Cleaners.ServiceGarbage
                     Name = "muiCache",
                      TitleName = LocService.GetString("MUICache"),
                     Description =  LocService.GetString("MUICache"),
-                    funcClearing = async by =>
+                    funcClearing = async result =>
                     {
-                        return await ClearMUICache(by);
+                        return await ClearMUICache(result);
 
                     }
                 },
@@ -129,9 +129,9 @@ namespace RalriNia.Controller.Cleaners.ServiceGarbage
                     Name = "prefetch",
                     TitleName = LocService.GetString("PrefetchFiles"),
                     Description =  LocService.GetString("PrefetchFiles"),
-                    funcClearing = async ch =>
+                    funcClearing = async result =>
                     {
-                        return await ClearPrefetch(ch);
+                        return await ClearPrefetch(result);
 
                     }
                 }
@@ -421,7 +421,7 @@ namespace RalriNia.Controller.Cleaners.ServiceGarbage
 
                     int days = 30;
 
-                    var detail = new PrefetchParser();
+                    var prefetchParser = new PrefetchParser();
 
                     // EndsWith here is case-sensitive, so prefetch files whose extension is in
                     // another case (for example ".PF") are not considered.
@@ -436,7 +436,7 @@ namespace RalriNia.Controller.Cleaners.ServiceGarbage
                             AsyncHelper.ThrowIfCancellationRequested();
 
 
-                            var created = detail.Open(file);
+                            var created = prefetchParser.Open(file);
                             // A null result from the parser means no time could be read, so the
                             // file is left alone rather than treated as old.
                             if (created != null)

@@ -49,13 +49,13 @@ namespace RalriNia.View.Pages.Setting
         {
             // Получаем настоящие назване групп мусора
             List<GarbageGroup> list = new ConfigCleaner().GetGabageGroups().Where(x => x.Tag != Model.Enums.EnumCleanerMenu.SmartScan).ToList();
-            Dictionary<Model.Enums.EnumCleanerMenu, bool> checkFileExclusions = SettingsUtility.GetSettings().GroupForSmartScan;
+            Dictionary<Model.Enums.EnumCleanerMenu, bool> settingsGroupForSmartScan = SettingsUtility.GetSettings().GroupForSmartScan;
 
             foreach (GarbageGroup group in list)
             {
                 // A group with no saved entry gets the default pair, so its Value is false and it
                 // starts unchecked.
-                var search = checkFileExclusions.FirstOrDefault(x => x.Key == group.Tag);
+                var search = settingsGroupForSmartScan.FirstOrDefault(x => x.Key == group.Tag);
                 group.IsChecked = search.Value;
             }
 
