@@ -43,7 +43,7 @@ namespace RalriNia.View
             {
                 // Runs on success, failure or cancellation, so the dialog always closes when the
                 // job ends.
-                this?.Close();
+                this.Close();
             }
             return false;
         }

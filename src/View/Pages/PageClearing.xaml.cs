@@ -27,7 +27,7 @@ namespace RalriNia.View.Pages
 
         bool IsSmartScan;
 
-        //cosntructor
+        //constructor
         public PageClearing(List<GarbageGroup> garbageGroups, bool IsSmartScan)
         {
             InitializeComponent();

@@ -45,8 +45,7 @@ namespace RalriNia.Controller.Cleaners.SystemInfo
         #endregion Recycle Bin
         private void UpdateLabel(string path)
         {
-            string pth = Path.Combine("Корзина", path);
-            PageScaning.UpdatePathScanning(pth);
+            PageScaning.UpdatePathScanning(Path.Combine("Корзина", path));
         }      
 
         public GarbageDirectoryService ClearRecycle(GarbageDirectoryService garbageCategoryDirectoryService)

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Navigation;
 
 namespace RalriNia.View.Pages.Garbage
 {
@@ -36,19 +35,14 @@ namespace RalriNia.View.Pages.Garbage
         // Обработчик нажатия кнопки "Перейти к результатам"
         private void Hyperlink_Click(object sender, RoutedEventArgs e)
         {
-            NavigationService? navigationService = this.NavigationService;
-            if (navigationService != null)
-            {
-                navigationService.Navigate(page);
-            }
+            NavigationService?.Navigate(page);
         }
 
         // Обработчик нажатия кнопки "Назад"
         private void btnBackToStart_Click(object sender, RoutedEventArgs e)
         {
             MainWindow window = (MainWindow)Window.GetWindow(this);
-            NavigationService? navigationService = this.NavigationService;
-            if (navigationService != null)
+            if (NavigationService != null)
             {
                 // Clears the scan results before leaving, so the details page passed in is not
                 // revisited after this.
@@ -58,11 +52,11 @@ namespace RalriNia.View.Pages.Garbage
                 // main window.
                 if (window.SelectedGarbageGroup.Tag is Model.Enums.EnumCleanerMenu.SmartScan)
                 {
-                    navigationService.Navigate(new PageStartSmartScan(window.SelectedGarbageGroup));
+                    NavigationService.Navigate(new PageStartSmartScan(window.SelectedGarbageGroup));
                 }
                 else
                 {
-                    navigationService.Navigate(new PageStart(window.SelectedGarbageGroup));
+                    NavigationService.Navigate(new PageStart(window.SelectedGarbageGroup));
                 }
 
                 // Re-enables the main menu that was disabled when the scan started.

@@ -2,7 +2,6 @@ using RalriNia.Controller.Cleaners.Windows;
 using RalriNia.Model;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Navigation;
 
 namespace RalriNia.View.Pages.Garbage
 {
@@ -24,11 +23,10 @@ namespace RalriNia.View.Pages.Garbage
         // Обработчик нажатия кнопки "Начать"
         private void btnStartSmartScan_Click(object sender, RoutedEventArgs e)
         {
-            NavigationService? navigationService = this.NavigationService;
-            if (navigationService != null)
+            if (NavigationService != null)
             {
                 // Main menu is disabled while scanning; the finish page re-enables it.
-                navigationService.Navigate(new PageScaning(selectedGarbageGroup));
+                NavigationService.Navigate(new PageScaning(selectedGarbageGroup));
                 ((MainWindow)Window.GetWindow(this)).MainMenuSetEnableValue(false);
             }
         }
